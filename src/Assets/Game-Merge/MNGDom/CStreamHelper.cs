@@ -1,0 +1,48 @@
+using System.IO;
+using System;
+
+
+public class CStreamHelper
+{
+	public static byte[] ReadStream(Stream stream, uint count)
+	{
+		byte[] buffer = new byte[count];
+		try
+		{
+			stream.Read(buffer, 0, (int)count);
+		}
+		catch (IOException)
+		{
+			throw;
+		}
+
+		return buffer;
+	}
+
+	public static uint ParseUint(byte[] buffer, int uintLengthInBytes)
+	{
+		int offset = 0; 
+		return ParseUint(buffer, uintLengthInBytes, ref offset);
+	}
+
+	public static uint ParseUint(byte[] buffer, int uintLengthInBytes, ref int offset)
+	{
+		uint ret = 0;
+		if (uintLengthInBytes > 4)
+		{
+			throw new ArgumentException(string.Format("Function can only be used to parse up to {0} bytes from the buffer", 4));	 // sizeof(uint)
+		}
+		if (buffer.Length - offset < uintLengthInBytes)
+		{
+			throw new ArgumentException(string.Format("buffer is not long enough to extract {0} bytes at offset {1}", 4, offset));	 // sizeof(uint)
+		}
+		
+		for (int i = offset + uintLengthInBytes - 1, j = 0; i >= offset; i--, j++)
+		{
+			ret |= (uint)buffer[i] << 8 * j;
+		}
+		
+		offset = offset + uintLengthInBytes;
+		return ret;
+	}
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public interface IMoveGoStartedCallBack {
+	void MoveStarted(goMove cm);
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public interface IMoveStartedCallBack {
+	void MoveStarted(SgoMove cm);
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface ISwitchScreen
+{
+	void SwitchScreen(bool active, ISwitchScreen toSwitchTo);
+}

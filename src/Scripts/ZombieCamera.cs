@@ -1,0 +1,133 @@
+using UnityEngine;
+
+public class ZombieCamera : MonoBehaviour
+{
+	// Editable
+	public ButtonScript			startButton;
+    private FSMSystem<ZombieCamera>	fsm;
+	private goMove				goMove;		
+	public GameObject[]			gameObjectArr;
+	private int					curIndex = 0;	
+
+    // Non-editable    
+	private bool start;
+	private bool moving;
+	private bool startMoving;
+	private float velocity;
+	private Vector3	targetPos;
+
+    #region Methods
+
+    public void MoveTo(Vector3 position, float velocity)
+	{
+		targetPos = transform.position;
+		targetPos.x = position.x;
+		startMoving = true;
+		this.velocity = velocity;
+	}
+
+    public bool Moving
+    {
+        get { return moving; }
+    }
+
+	#endregion
+
+    #region FSM Stuff
+
+    /** TRANSITIONS */
+    private bool AlwaysTrans()
+    {
+        return true;
+    }
+    private bool StartMovingTrans()
+    {
+		return (startMoving);
+    }
+    private bool DoneMovingTrans()
+    {
+		return (!moving);
+    }
+
+    /** INIT STATE */
+    internal class InitState : FSMState<ZombieCamera>
+    {
+        public override void DoBeforeEntering(ZombieCamera det)
+        {
+			// Start the camera here
+			det.moving = false;
+			det.startMoving = false;
+        }
+        public override void DoBeforeLeaving(ZombieCamera det)
+        {
+        }
+    }
+
+    /** MOVING STATE */
+    internal class MoveToState : FSMState<ZombieCamera>
+    {
+        public override void DoBeforeEntering(ZombieCamera det)
+        {
+			det.moving = true;
+        }
+        public override void DoBeforeLeaving(ZombieCamera det)
+        {
+			det.startMoving = false;
+        }
+
+        public override void Update(ZombieCamera det)
+        {
+			Vector3 dir = det.targetPos - det.transform.position;
+			float travelAmount = det.velocity * Time.deltaTime;
+			if (dir.magnitude <= travelAmount)
+			{
+				det.transform.position = det.targetPos;
+				det.moving = false;
+			}
+			else
+			{
+				dir.Normalize();
+				det.transform.position += dir * travelAmount;
+			}
+        }
+	}
+
+    #endregion
+
+    #region MONO FUNCS
+
+    private void InitFSM()
+    {
+        fsm = new FSMSystem<ZombieCamera>();
+
+        InitState init = new InitState();
+		MoveToState moveTo = new MoveToState();
+
+        fsm.AddState(init);
+		fsm.AddState(moveTo);
+		
+        // Init --> start moving into story position
+        init.AddTransition(StartMovingTrans, moveTo);
+		
+        // Start moving to a position --> when done, idle (in init state)
+        moveTo.AddTransition(DoneMovingTrans, init);		
+    }
+
+    // Use this for initialization
+    void Start()
+    {
+        InitFSM();
+    }
+
+    public void ButtonPressed(ButtonScript bs)
+    {
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        fsm.Update(this);
+	}
+
+	#endregion
+}
