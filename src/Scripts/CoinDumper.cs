@@ -94,7 +94,16 @@ public class CoinDumper : MonoBehaviour {
     }
 
     public void KillCoins() {
-
+        StopCoins();
+        foreach (GameObject go in obList) {
+            go.GetComponent<CheapPhysics>().act = false;
+            PutCoin(go);
+        }
+        obList.Clear();
+        StopSounds();
+        if (coinCamera) {
+            coinCamera.enabled = false;
+        }
     }
 
     // Use this for initialization

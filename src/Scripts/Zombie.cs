@@ -52,7 +52,7 @@ public class Zombie : MonoBehaviour
 
     Dictionary<GestureFSM.EGesture, List<EPose>> gestureToPoseListDict;
 
-    RandomMgr rng;
+    MHRandom rng;
 
     GestureFSM.EGesture desiredMove;
 
@@ -124,7 +124,7 @@ public class Zombie : MonoBehaviour
     {
         get { return gettingAttacked; }
     }
-    public void SetRNG(RandomMgr rndmgr)
+    public void SetRNG(MHRandom rndmgr)
     {
         rng = rndmgr;
     }
@@ -552,7 +552,7 @@ public class Zombie : MonoBehaviour
 			
 			z.soundMgr.StopSound("ZombieStun_sfx");
 			
-			if (z.zgc.gameType == ZombieGameControl.EGameType.EGameType_ZG)
+			if (z.zgc.gameType == ZombieGameControl.EGameType.EGT_levelBased)
 			{
 				// Slow down
 				Time.timeScale = 0.5f;
@@ -600,7 +600,7 @@ public class Zombie : MonoBehaviour
 			List<EPose> poseList = z.gestureToPoseListDict[z.desiredMove];
 			
 			// Choose one randomly. 			
-			int index = (int)poseList[z.rng.GetRange(0, poseList.Count)];
+			int index = (int)poseList[z.rng.Range(0, poseList.Count)];
 			
 			z.SetVisible(true, (EPose)index);
 			z.poses[index].animation.Play();

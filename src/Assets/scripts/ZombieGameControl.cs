@@ -25,7 +25,7 @@ public class ZombieGameControl : MonoBehaviour, ISwitchScreen
   FSMSystem<ZombieGameControl> fsm;
   InitState initState;
   public GestureFSM gestureFSM;
-  public RandomMgr rng;
+  public MHRandom rng;
   public int numLives = 3;
   public const int cNumLives = 3;
   public ZombieCamera zombieCamScript;
@@ -438,24 +438,24 @@ public class ZombieGameControl : MonoBehaviour, ISwitchScreen
       gc.EnableBird(true);
       gc.gameUserInterface.EndBlood();
       gc.oldclosestZombie = gc.closestZombie;
-      gc.desiredGesture = (GestureFSM.EGesture)gc.rng.GetRange(1, 5);
+      gc.desiredGesture = (GestureFSM.EGesture)gc.rng.Range(1, 5);
 
       if (Application.isEditor) {
-        gc.desiredGesture = gc.rng.GetRange(0, 50) > 24 ? GestureFSM.EGesture.EG_Tap : GestureFSM.EGesture.EG_Slash;
+        gc.desiredGesture = gc.rng.Range(0, 50) > 24 ? GestureFSM.EGesture.EG_Tap : GestureFSM.EGesture.EG_Slash;
       }
 
       List<GestureFSM.EGesture> gestList = new List<GestureFSM.EGesture>();
       bool lastZombie = (gc.levelZombiesKilled == (gc.levelDesc[gc.curLevel].zombieCount - 1)) && (gc.levelDesc[gc.curLevel].bossGestureRepeatCount > 0);
       bool doBossGesture = lastZombie;
       if (gc.gameType == EGameType.EGT_neverending) {
-        doBossGesture = doBossGesture || gc.rng.GetRange(0, 100) > 95;
+        doBossGesture = doBossGesture || gc.rng.Range(0, 100) > 95;
       }
       if (doBossGesture) {
         if (gc.gameType == EGameType.EGT_neverending) {
-          GestureFSM.EGesture gestA = gc.rng.GetRange(0, 100) >= 50 ? GestureFSM.EGesture.EG_Tap : GestureFSM.EGesture.EG_Slash;
-          GestureFSM.EGesture gestB = gc.rng.GetRange(0, 100) >= 50 ? GestureFSM.EGesture.EG_Tap : GestureFSM.EGesture.EG_Slash;
-          int numRepeat = gc.rng.GetRange(0, gc.bossHitCounts.Length);
-          for (int i = 0; i < gc.levelDesc[gc.curLevel].bossGestureRepeatCount; i++)  {
+          GestureFSM.EGesture gestA = gc.rng.Range(0, 100) >= 50 ? GestureFSM.EGesture.EG_Tap : GestureFSM.EGesture.EG_Slash;
+          GestureFSM.EGesture gestB = gc.rng.Range(0, 100) >= 50 ? GestureFSM.EGesture.EG_Tap : GestureFSM.EGesture.EG_Slash;
+          int numRepeat = gc.rng.Range(0, gc.bossHitCounts.Length);
+          for (int i = 0; i < gc.bossHitCounts[numRepeat]; i++)  {
             gestList.Add(gestA);
           }
           gestList.Add(gestB);

@@ -1,6 +1,9 @@
 using UnityEngine;
 
 public class ZombiesTallyScreen : MonoBehaviour {
+	public TallyUp zombiesKilledTally;
+	public SpriteGameObject tallyBG;
+
 
 	// Use this for initialization
 	void Start () {
@@ -14,11 +17,15 @@ public class ZombiesTallyScreen : MonoBehaviour {
 	
 	public void DoZombieTally(int totalZombiesKilled)
 	{
-	
+		tallyBG.Visible = true;
+		zombiesKilledTally.Visible = true;
+		zombiesKilledTally.SetCurrentScore( 0 );
+		zombiesKilledTally.SetDesiredScore( totalZombiesKilled, 4f );
 	}
 	
 	public void EndTally()
 	{
-	
+		tallyBG.Visible = false;
+		zombiesKilledTally.Visible = false;
 	}	
 }

@@ -37,6 +37,7 @@ public class goMove : MonoBehaviour {
 	
 	public void ShowHide(bool show)
 	{
+		renderer.enabled = show;
 	}
 	
 	

@@ -1,0 +1,145 @@
+// Stand-in for Unity (not the engine): legacy Animation with named states. A clip is a name and
+// a length (no curves): a state plays for its clip's length, then stops unless it loops.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+
+    public class AnimationClip : Object
+    {
+        public float length { get; set; }
+        public WrapMode wrapMode { get; set; }
+    }
+
+    public class AnimationState
+    {
+        public string name { get; set; }
+        public AnimationClip clip { get; internal set; }
+        public float time { get; set; }
+        public bool enabled { get; set; }
+    }
+
+    public class Animation : Behaviour, IEnumerable
+    {
+        public AnimationClip clip;
+        List<AnimationState> states = new List<AnimationState>();
+        AnimationState queued;
+
+        public AnimationState this[string name]
+        {
+            get { return states.Find(s => s.name == name); }
+        }
+
+        public bool isPlaying
+        {
+            get { return states.Exists(s => s.enabled); }
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return states.ToArray().GetEnumerator();
+        }
+
+        public void AddClip(AnimationClip clip, string newName)
+        {
+            AnimationState state = new AnimationState();
+            state.name = newName;
+            state.clip = clip;
+            states.Add(state);
+        }
+
+        // Plays the default clip.
+        public bool Play()
+        {
+            AnimationState state = clip == null ? null : states.Find(s => s.clip == clip);
+            return state != null && Play(state.name);
+        }
+
+        public bool Play(string animation)
+        {
+            AnimationState state = this[animation];
+            if (state == null)
+            {
+                Debug.LogWarning("The animation state " + animation + " could not be played because it couldn't be found!");
+                return false;
+            }
+            Stop();
+            state.enabled = true;
+            return true;
+        }
+
+        public void CrossFade(string animation, float fadeLength)
+        {
+            Play(animation);
+        }
+
+        // Plays once what plays now has ended.
+        public AnimationState CrossFadeQueued(string animation, float fadeLength)
+        {
+            if (!isPlaying)
+            {
+                Play(animation);
+                return this[animation];
+            }
+            queued = this[animation];
+            return queued;
+        }
+
+        // Stopping rewinds.
+        public void Stop()
+        {
+            foreach (AnimationState s in states)
+            {
+                s.enabled = false;
+                s.time = 0f;
+            }
+            queued = null;
+        }
+
+        internal override Component Copy()
+        {
+            Animation copy = (Animation)base.Copy();
+            copy.states = new List<AnimationState>();
+            foreach (AnimationState s in states)
+            {
+                copy.AddClip(s.clip, s.name);
+            }
+            return copy;
+        }
+
+        // A looping state wraps; a clamped one holds its end; any other stops and rewinds.
+        internal override void EngineUpdate()
+        {
+            foreach (AnimationState s in states)
+            {
+                if (!s.enabled)
+                {
+                    continue;
+                }
+                s.time += Time.deltaTime;
+                if (s.time >= s.clip.length)
+                {
+                    if (s.clip.wrapMode == WrapMode.Loop || s.clip.wrapMode == WrapMode.PingPong)
+                    {
+                        s.time = s.clip.length > 0f ? s.time % s.clip.length : 0f;
+                    }
+                    else if (s.clip.wrapMode == WrapMode.ClampForever)
+                    {
+                        s.time = s.clip.length;
+                    }
+                    else
+                    {
+                        s.enabled = false;
+                        s.time = 0f;
+                    }
+                }
+            }
+            if (queued != null && !isPlaying)
+            {
+                Play(queued.name);
+            }
+        }
+    }
+}
