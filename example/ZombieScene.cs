@@ -84,6 +84,7 @@ public static class ZombieScene
         for (int i = 0; i < gestureImages.Length; i++)
         {
             zgc.gestureSprites[i] = Sprite(ui.transform, gestureImages[i], 512, 560, 256, 128);
+            Animations(zgc.gestureSprites[i].gameObject, WrapMode.Once, "show", 0.5f);
         }
         zgc.shakeSprite = Sprite(ui.transform, "shake", 512, 420, 256, 96);
         zgc.wrongGestureSprite = Sprite(ui.transform, "wrong_gesture", 512, 560, 256, 128);
@@ -99,6 +100,11 @@ public static class ZombieScene
         meter.width = 200;
         zgc.timeLeftMeter = meter;
 
+        // The pause buttons start before the interface that disables them.
+        ButtonScript pauseButton = Button(ui.transform, "pause_button", 980, 720);
+        ButtonScript quitButton = Button(ui.transform, "quit_button", 512, 484);
+        ButtonScript retryButton = Button(ui.transform, "retry_button", 512, 384);
+        ButtonScript resumeButton = Button(ui.transform, "resume_button", 512, 284);
         GameUserInterface gui = ui.AddComponent<GameUserInterface>();
         gui.zgameControl = zgc;
         gui.bloodPlane = Place(ui.transform, "BloodPlane", 512, 384);
@@ -117,10 +123,10 @@ public static class ZombieScene
         gui.gameScoreFont = Text(ui.transform, "GameScore", 850, 720, true);
         gui.scoreFont = Text(ui.transform, "Score", 512, 300, true);
         gui.gameOverBG = Sprite(ui.transform, "game_over", 512, 500, 512, 256);
-        gui.pauseButton = Button(ui.transform, "pause_button", 980, 720);
-        gui.quitButton = Button(ui.transform, "quit_button", 512, 484);
-        gui.retryButton = Button(ui.transform, "retry_button", 512, 384);
-        gui.resumeButton = Button(ui.transform, "resume_button", 512, 284);
+        gui.pauseButton = pauseButton;
+        gui.quitButton = quitButton;
+        gui.retryButton = retryButton;
+        gui.resumeButton = resumeButton;
         gui.pauseElements = new SpriteGameObject[] {
             Sprite(ui.transform, "pause_panel", 512, 384, 400, 400),
             gui.quitButton.GetComponent<SpriteGameObject>(),
