@@ -25,6 +25,24 @@ static class Play
         return Player.Describe();
     }
 
+    public static void Shows(params string[] things)
+    {
+        string screen = Player.Describe();
+        foreach (string t in things)
+        {
+            Assert.Contains(t, screen);
+        }
+    }
+
+    public static void Hides(params string[] things)
+    {
+        string screen = Player.Describe();
+        foreach (string t in things)
+        {
+            Assert.DoesNotContain(t, screen);
+        }
+    }
+
     // From the title past the main menu's Start into the first zombie.
     public static ZombieGameControl Start(bool neverEnding = false)
     {

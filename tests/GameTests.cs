@@ -1,0 +1,148 @@
+using UnityEngine;
+using Xunit;
+
+// The zombie game's jobs, played through the scene of example/ with typed commands.
+public class GameTests
+{
+    [Fact]
+    public void MainMenuShowsWithItsMusicAndItsButtonsLeadOn()
+    {
+        Play.Load();
+        Play.Shows("sprite start_button", "sprite menu_button", "music: menusongvc.mp3");
+        Play.Do("wait 4", "tap 512 200");
+        Play.Shows("[Settings]");
+        Play.Hides("[MainMenu]");
+        Play.Do("tap 512 100", "tap 512 340", "wait 0.5");
+        Play.Shows("[GameUI]", "music: gameplay_music.mp3");
+        Play.Hides("[MainMenu]", "menusongvc");
+    }
+
+    [Fact]
+    public void SettingsChooseTheGameTypeAndOpenAchievements()
+    {
+        ZombieGameControl zgc = Play.Load();
+        Play.Do("wait 4", "tap 512 200");
+        Play.Shows("sprite button_highlight at (512, 560)");
+        Play.Do("tap 512 440");
+        Assert.Equal(ZombieGameControl.EGameType.EGT_neverending, zgc.gameType);
+        Play.Shows("sprite button_highlight at (512, 440)");
+        Play.Do("tap 512 560");
+        Assert.Equal(ZombieGameControl.EGameType.EGT_levelBased, zgc.gameType);
+        Play.Do("tap 512 320");
+        Play.Shows("[Achievements]");
+        Play.Hides("[Settings]");
+        Play.Do("tap 512 100");
+        Play.Shows("[Settings]");
+        Play.Hides("[Achievements]");
+    }
+
+    [Fact]
+    public void AchievementsShowTheRecordsAndWhatWasEarned()
+    {
+        PlayerPrefs.DeleteAll();
+        PlayerPrefs.SetInt("highestScore", 1250);
+        PlayerPrefs.SetInt("zombiesKilledUnlimited", 42);
+        PlayerPrefs.SetInt("zombieBirdsKilled", 3);
+        PlayerPrefs.SetInt("EA_50Kills", 1);
+        ZombieScene.Load();
+        Play.Do("wait 4", "tap 512 200", "tap 512 320");
+        Play.Shows("text \"1250\" at (300, 260)", "text \"42\" at (512, 260)", "text \"3\" at (724, 260)", "sprite achieve_EA_50Kills");
+        Play.Hides("sprite achieve_EA_10Slashes", "sprite achieve_EA_NoLifeLost");
+    }
+
+    [Fact]
+    public void LevelIntroShowsTheLevelAndTheZombiesToKill()
+    {
+        ZombieGameControl zgc = Play.Start();
+        Play.Do("wait 0.5");
+        Play.Shows("sprite level_text", "sprite kill_text", "sprite zombies_text", "number 1 ", "number 5 ", "text \"5\" at (630, 740)", "music: gameplay_music.mp3");
+        Assert.True(zgc.timeLeftMeter.Show);
+        Play.Do("wait 2");
+        Play.Hides("sprite level_text", "number 5 ");
+    }
+
+    [Fact]
+    public void KillingTheZombieScoresAndTheCameraMovesOnToTheNext()
+    {
+        ZombieGameControl zgc = Play.Start();
+        Assert.True(Play.Until(() => Play.Sign(zgc) != null));
+        string sign = Play.Sign(zgc);
+        Zombie first = zgc.closestZombie;
+        Play.Do("wait 0.1");
+        float firstTime = zgc.timeLeftMeter.TotalTime;
+        Play.Gesture(sign);
+        string pose = sign.Contains("tap") ? "Hit_" : sign.Contains("slash") ? "Slash_" : sign.Contains("expand") ? "Burst_" : "Squish_";
+        Play.Shows("zombie " + pose, "zombie");
+        Assert.True(Play.Until(() => first.Dead));
+        Play.Do("wait 0.1");
+        Play.Shows("text \"25\" at (850, 720)", "text \"4\" at (630, 740)");
+        Assert.True(zgc.zombieCamScript.Moving);
+        Play.Kill(zgc);
+        Assert.NotSame(first, zgc.closestZombie);
+        Assert.True(zgc.timeLeftMeter.TotalTime < firstTime);
+        Play.Shows("text \"50\" at (850, 720)");
+    }
+
+    [Fact]
+    public void TheBossWantsARowOfTapsThenIsStunnedAndDiesInSlowMotion()
+    {
+        ZombieGameControl zgc = Play.Start();
+        for (int i = 0; i < 4; i++)
+        {
+            Play.Kill(zgc);
+        }
+        Assert.True(Play.Until(() => Play.Sign(zgc) != null));
+        Assert.Equal("gesture_5_taps", Play.Sign(zgc));
+        Zombie boss = zgc.closestZombie;
+        for (int i = 0; i < 5; i++)
+        {
+            Play.Do("wait 0.1", "tap 300 300");
+            Assert.True(boss.poses[0].animation.isPlaying);
+        }
+        Assert.True(boss.poses[0].animation["Stun"].enabled);
+        Play.Shows("ZombieStun_sfx");
+        Assert.True(Play.Until(() => Play.Sign(zgc) == "gesture_slash"));
+        Assert.Equal(0.5f, Time.timeScale);
+        Play.Do("wait 0.1", "slash 200 300 800 300");
+        Assert.True(Play.Until(() => boss.Dead));
+        Assert.Equal(1f, Time.timeScale);
+    }
+
+    [Fact]
+    public void AWrongGestureGetsYouEatenUntilYouShakeFree()
+    {
+        ZombieGameControl zgc = Play.Start();
+        Assert.True(Play.Until(() => Play.Sign(zgc) != null));
+        Play.Do("wait 0.1");
+        Play.Gesture(Play.Sign(zgc).Contains("tap") ? "slash" : "tap");
+        Play.Shows("sprite wrong_gesture", "fail_sfx");
+        Play.Do("wait 1.2");
+        Play.Shows("sprite shake", "BloodPlane", "eating_sfx");
+        Assert.Equal(2, zgc.numLives);
+        Play.Hides("sprite heart at (180, 720)");
+        Play.Do("shake");
+        Play.Hides("sprite shake", "eating_sfx");
+        Assert.Equal(2, zgc.numLives);
+        Assert.True(Play.Until(() => Play.Sign(zgc) != null));
+        Play.Do("wait 0.1");
+        Play.Gesture(Play.Sign(zgc).Contains("tap") ? "slash" : "tap");
+        Play.Do("wait 1.2");
+        Assert.Equal(1, zgc.numLives);
+        Play.Shows("heartb_sfx");
+        Play.Do("wait 5");
+        Assert.Equal(0, zgc.numLives);
+    }
+
+    [Fact]
+    public void LosingTheLastLifeIsGameOverThenTheMainMenu()
+    {
+        ZombieGameControl zgc = Play.Start();
+        Assert.True(Play.Until(() => zgc.numLives == 0, 20f));
+        Play.Do("wait 1");
+        Play.Shows("sprite game_over", "Gameover_voice");
+        Assert.True(zgc.gameUserInterface.bloodPlane.animation["ToRed"].enabled);
+        Play.Do("wait 8");
+        Play.Shows("[MainMenu]", "music: menusongvc.mp3");
+        Play.Hides("[GameUI]");
+    }
+}
