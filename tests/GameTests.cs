@@ -69,7 +69,7 @@ public class GameTests
         string sign = Play.Sign(zgc);
         Zombie first = zgc.closestZombie;
         Play.Do("wait 0.1");
-        float firstTime = zgc.timeLeftMeter.TotalTime;
+        float firstTime = Play.TimeAllowed(zgc, sign);
         Play.Gesture(sign);
         string pose = sign.Contains("tap") ? "Hit_" : sign.Contains("slash") ? "Slash_" : sign.Contains("expand") ? "Burst_" : "Squish_";
         Play.Shows("zombie " + pose, "zombie");
@@ -77,9 +77,8 @@ public class GameTests
         Play.Do("wait 0.1");
         Play.Shows("text \"25\" at (850, 720)", "text \"4\" at (630, 740)");
         Assert.True(zgc.zombieCamScript.Moving);
-        Play.Kill(zgc);
+        Assert.True(Play.TimeAllowed(zgc, Play.Kill(zgc)) < firstTime);
         Assert.NotSame(first, zgc.closestZombie);
-        Assert.True(zgc.timeLeftMeter.TotalTime < firstTime);
         Play.Shows("text \"50\" at (850, 720)");
     }
 
@@ -144,5 +143,122 @@ public class GameTests
         Play.Do("wait 8");
         Play.Shows("[MainMenu]", "music: menusongvc.mp3");
         Play.Hides("[GameUI]");
+    }
+}
+
+public class GameTests2
+{
+    // Reads what the gesture machine makes of the touches, the way a zombie does each frame.
+    class GestureProbe : MonoBehaviour
+    {
+        public GestureFSM gestures;
+        public GestureFSM.EGesture seen;
+
+        void Update()
+        {
+            gestures.Update();
+            if (gestures.GetGesture() != GestureFSM.EGesture.EG_None)
+            {
+                seen = gestures.GetGesture();
+            }
+        }
+    }
+
+    static GestureFSM.EGesture Recognize(GestureProbe probe, string command)
+    {
+        probe.gestures.Reset();
+        probe.seen = GestureFSM.EGesture.EG_None;
+        Play.Do("wait 0.1", command);
+        return probe.seen;
+    }
+
+    [Fact]
+    public void GesturesAreTellApartAndATouchOnAButtonOrTheBirdIsNone()
+    {
+        ZombieGameControl zgc = Play.Load();
+        GestureProbe probe = new GameObject("probe").AddComponent<GestureProbe>();
+        probe.gestures = zgc.gestureFSM;
+        Play.Do("wait 4");
+        Assert.Equal(GestureFSM.EGesture.EG_Tap, Recognize(probe, "tap 300 500"));
+        Assert.Equal(GestureFSM.EGesture.EG_Slash, Recognize(probe, "slash 200 500 800 450"));
+        Assert.Equal(GestureFSM.EGesture.EG_Squish, Recognize(probe, "pinch 300 500 400 100"));
+        Assert.Equal(GestureFSM.EGesture.EG_Expand, Recognize(probe, "pinch 300 500 100 400"));
+        Assert.Equal(GestureFSM.EGesture.EG_None, Recognize(probe, "tap 900 650"));
+        // a swipe that stays on one side, or a slow one, is a tap when the finger lifts; a short pinch is nothing
+        Assert.Equal(GestureFSM.EGesture.EG_Tap, Recognize(probe, "slash 100 500 450 500"));
+        Assert.Equal(GestureFSM.EGesture.EG_Tap, Recognize(probe, "slash 450 500 600 500"));
+        Assert.Equal(GestureFSM.EGesture.EG_None, Recognize(probe, "pinch 300 500 200 260"));
+        Play.Do("tap 512 200");
+        Assert.Equal(GestureFSM.EGesture.EG_None, Recognize(probe, "tap 512 440"));
+        Assert.Equal(ZombieGameControl.EGameType.EGT_neverending, zgc.gameType);
+    }
+
+    [Fact]
+    public void TheLevelTallyCountsStarsAndScoreThenTheNextLevelBegins()
+    {
+        ZombieGameControl zgc = Play.Start();
+        for (int i = 0; i < 5; i++)
+        {
+            Play.Kill(zgc);
+        }
+        Play.Do("wait 1.5");
+        Play.Shows("sprite tally_bg", "sprite star at (412, 440)", "sprite star at (612, 440)", "sprite new_high_score", "tally_loop");
+        Play.Do("tap 512 340");
+        Play.Shows("number 500 ", "tally_end");
+        Play.Hides("tally_loop");
+        Play.Do("wait 2.5");
+        Assert.Equal(1, zgc.curLevel);
+        Play.Shows("sprite level_text", "number 2 ", "number 10 ", "text \"500\" at (850, 720)");
+        Play.Hides("sprite tally_bg");
+    }
+
+    [Fact]
+    public void AfterTheLastLevelAllLevelsAreCompleteThenTheMainMenu()
+    {
+        ZombieGameControl zgc = Play.Start();
+        for (int i = 0; i < 5; i++)
+        {
+            Play.Kill(zgc);
+        }
+        Play.Do("wait 0.5");
+        zgc.curLevel = 11;
+        Play.Do("tap 512 340", "wait 2.5");
+        Play.Shows("sprite all_levels_complete", "sprite achievement", "Ach_sfx");
+        Assert.True(zgc.achieveObjectArr[(int)ZombieGameControl.EAchievements.EA_NoLifeLost].Visible);
+        Play.Do("wait 5");
+        Play.Shows("[MainMenu]");
+        Play.Hides("all_levels_complete");
+    }
+
+    [Fact]
+    public void NeverEndingGameSpeedsUpAndEndsWithTheZombiesKilled()
+    {
+        ZombieGameControl zgc = Play.Start(true);
+        Play.Do("wait 0.5");
+        Play.Shows("sprite kill_text", "sprite kills_bg");
+        Play.Hides("sprite level_text", "sprite score_bg");
+        float first = Play.TimeAllowed(zgc, Play.Kill(zgc));
+        Assert.True(Play.TimeAllowed(zgc, Play.Kill(zgc)) < first);
+        Play.Shows("text \"2\" at (850, 720)");
+        Assert.True(Play.Until(() => zgc.numLives == 0, 30f));
+        Play.Do("wait 1");
+        Play.Shows("sprite zombies_killed", "number 2 ");
+        Assert.Equal("2", zgc.highKilledText.text);
+        Play.Do("wait 8");
+        Play.Shows("[MainMenu]");
+    }
+
+    [Fact]
+    public void TheZombiesTallyCountsUpAndHidesAgain()
+    {
+        ZombieGameControl zgc = Play.Start();
+        zgc.gameUserInterface.TallyZombiesKilled(true, 37);
+        Play.Do("wait 1");
+        Play.Shows("sprite zombies_tally_bg");
+        Play.Do("wait 4");
+        Play.Shows("number 37 ");
+        zgc.gameUserInterface.TallyZombiesKilled(false, 0);
+        Play.Do("wait 0.1");
+        Play.Hides("sprite zombies_tally_bg", "number 37 ");
     }
 }

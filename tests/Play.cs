@@ -93,8 +93,14 @@ static class Play
         }
     }
 
-    // Does what the zombie's sign asks until it dies.
-    public static void Kill(ZombieGameControl zgc)
+    // The time the zombie of this sign allows, less the extra for two fingers.
+    public static float TimeAllowed(ZombieGameControl zgc, string sign)
+    {
+        return zgc.timeLeftMeter.TotalTime - (sign.Contains("expand") || sign.Contains("squish") ? 0.25f : 0f);
+    }
+
+    // Does what the zombie's sign asks until it dies; returns the sign.
+    public static string Kill(ZombieGameControl zgc)
     {
         string sign = null;
         Assert.True(Until(() => (sign = Sign(zgc)) != null), "no sign shown");
@@ -107,5 +113,6 @@ static class Play
             Assert.False(z.GettingAttacked, "attacked");
         }
         Assert.True(z.Dead);
+        return sign;
     }
 }
