@@ -295,4 +295,51 @@ public class ComponentTests : IMoveGoStartedCallBack, IMoveStartedCallBack
         Assert.Equal("(10.0, 20.0, 0.0)", Gizmos.lastWireCube.center.ToString());
         Assert.Equal("(1024.0, 768.0, 0.0)", Gizmos.lastWireCube.size.ToString());
     }
+
+    class Step : FSMState<List<string>>
+    {
+        string name;
+
+        public Step(string name)
+        {
+            this.name = name;
+        }
+
+        public override void DoBeforeEntering(List<string> log) { log.Add("enter " + name); }
+        public override void DoBeforeLeaving(List<string> log) { log.Add("leave " + name); }
+    }
+
+    [Fact]
+    public void StateMachinesTakeTheFirstTrueTransitionAndRefuseUnknownOnes()
+    {
+        List<string> log = new List<string>();
+        FSMSystem<List<string>> fsm = new FSMSystem<List<string>>();
+        Step a = new Step("a"), b = new Step("b"), c = new Step("c");
+        fsm.AddState(a);
+        fsm.AddState(b);
+        fsm.AddState(c);
+        bool go = false;
+        FSMState<List<string>>.TranstionDelegate toB = () => go, toC = () => go;
+        a.AddTransition(toB, b);
+        a.AddTransition(toC, c);
+        fsm.Update(log);
+        Assert.Same(a, fsm.CurrentState);
+        go = true;
+        fsm.Update(log);
+        Assert.Same(b, fsm.CurrentState);
+        Assert.Equal(new string[] { "enter a", "leave a", "enter b" }, log);
+
+        StringWriter errors = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(errors);
+        fsm.PerformTransition(toC, log);
+        b.AddTransition(null, c);
+        Console.SetOut(console);
+        Assert.Same(b, fsm.CurrentState);
+        Assert.Equal(2, errors.ToString().Split("ERROR").Length - 1);
+        fsm.SetCurrentState(a);
+        Assert.Equal(3, log.Count);
+        fsm.Update(log);
+        Assert.Equal(new string[] { "enter a", "leave a", "enter b" }, log.GetRange(3, 3));
+    }
 }
