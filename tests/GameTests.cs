@@ -249,6 +249,26 @@ public class GameTests2
     }
 
     [Fact]
+    public void TheNeverEndingBossDrawsHowManyHitsItTakesAndDiesAtFullSpeed()
+    {
+        SystemInfo.deviceUniqueIdentifier = "3F9A27C4E1B8";
+        ZombieGameControl zgc = Play.Start(true);
+        for (int i = 0; i < 4; i++)
+        {
+            Play.Kill(zgc);
+        }
+        Assert.True(Play.Until(() => Play.Sign(zgc) != null));
+        Assert.Equal("gesture_8_slashes", Play.Sign(zgc));
+        for (int i = 0; i < 8; i++)
+        {
+            Play.Do("wait 0.1", "slash 200 300 800 300");
+        }
+        Assert.True(Play.Until(() => Play.Sign(zgc) != null));
+        Assert.Equal(1f, Time.timeScale);
+        Play.Kill(zgc);
+    }
+
+    [Fact]
     public void TheZombiesTallyCountsUpAndHidesAgain()
     {
         ZombieGameControl zgc = Play.Start();

@@ -127,11 +127,6 @@ namespace UnityEngine
     {
         static System.Random generator = new System.Random();
 
-        public static void InitState(int seed)
-        {
-            generator = new System.Random(seed);
-        }
-
         public static int Range(int min, int max)
         {
             return max <= min ? min : generator.Next(min, max);

@@ -50,11 +50,6 @@ namespace UnityEngine
             return !(a == b);
         }
 
-        public override string ToString()
-        {
-            return name;
-        }
-
         // Copies a GameObject tree with its components; references inside the tree point at the copies.
         public static Object Instantiate(Object original)
         {

@@ -85,19 +85,15 @@ namespace UnityEngine
         public float characterSize = 1f;
     }
 
+    // Particles are not drawn: emitting and playing leave nothing to see.
     public class ParticleSystem : Component
     {
-        public int particleCount { get; private set; }
-        public bool isPlaying { get; private set; }
-
         public void Emit(int count)
         {
-            particleCount += count;
         }
 
         public void Play()
         {
-            isPlaying = true;
         }
     }
 
