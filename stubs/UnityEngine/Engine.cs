@@ -12,7 +12,6 @@ namespace UnityEngine
     {
         public const float FrameTime = 1f / 60f;
 
-        internal static List<GameObject> objects = new List<GameObject>();
         internal static List<Component> components = new List<Component>();
         static bool loading;
         static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
@@ -20,7 +19,6 @@ namespace UnityEngine
         // A new scene: what is created until EndScene waits for its Awake.
         public static void BeginScene()
         {
-            objects.Clear();
             components.Clear();
             loading = true;
             Time.timeScale = 1f;
@@ -50,7 +48,6 @@ namespace UnityEngine
             foreach (Component c in root.GetComponentsInChildren<Component>())
             {
                 components.Remove(c);
-                objects.Remove(c.gameObject);
             }
         }
 
@@ -93,7 +90,6 @@ namespace UnityEngine
                 }
             }
             components.RemoveAll(c => !c);
-            objects.RemoveAll(o => !o);
         }
 
         public static void Run(float seconds)

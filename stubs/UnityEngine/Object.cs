@@ -181,7 +181,6 @@ namespace UnityEngine
         public GameObject(string name)
         {
             this.name = name;
-            Engine.objects.Add(this);
             m_transform = new Transform();
             Attach(m_transform);
         }
@@ -349,11 +348,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>()
         {
             return gameObject.GetComponentsInChildren<T>();
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            gameObject.SendMessage(methodName, value);
         }
 
         // A copy for Instantiate; components holding their own lists copy those too.
