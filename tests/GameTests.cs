@@ -71,8 +71,8 @@ public class GameTests
         Play.Do("wait 0.1");
         float firstTime = Play.TimeAllowed(zgc, sign);
         Play.Gesture(sign);
-        string pose = sign.Contains("tap") ? "Hit_" : sign.Contains("slash") ? "Slash_" : sign.Contains("expand") ? "Burst_" : "Squish_";
-        Play.Shows("zombie " + pose, "zombie");
+        string pose = sign.Contains("tap") ? "Hit_ zombiehita" : sign.Contains("slash") ? "Slash_ zombieslasha" : sign.Contains("expand") ? "Burst_ zombiebursta" : "Squish_ zombiesquishc";
+        Play.Shows("zombie " + pose.Split(' ')[0], pose.Split(' ')[1] + "_sfx");
         Assert.True(Play.Until(() => first.Dead));
         Play.Do("wait 0.1");
         Play.Shows("text \"25\" at (850, 720)", "text \"4\" at (630, 740)");
@@ -197,18 +197,23 @@ public class GameTests2
     public void TheLevelTallyCountsStarsAndScoreThenTheNextLevelBegins()
     {
         ZombieGameControl zgc = Play.Start();
+        Assert.True(Play.Until(() => Play.Sign(zgc) != null));
+        Play.Do("wait 0.1");
+        Play.Gesture(Play.Sign(zgc).Contains("tap") ? "slash" : "tap");
+        Play.Do("wait 1.2", "shake");
         for (int i = 0; i < 5; i++)
         {
             Play.Kill(zgc);
         }
         Play.Do("wait 1.5");
-        Play.Shows("sprite tally_bg", "sprite star at (412, 440)", "sprite star at (612, 440)", "sprite new_high_score", "tally_loop");
+        Play.Shows("sprite tally_bg", "sprite star at (412, 440)", "sprite star at (512, 440)", "sprite new_high_score", "tally_loop");
+        Play.Hides("sprite star at (612, 440)");
         Play.Do("tap 512 340");
-        Play.Shows("number 500 ", "tally_end");
+        Play.Shows("number 375 ", "tally_end");
         Play.Hides("tally_loop");
         Play.Do("wait 2.5");
         Assert.Equal(1, zgc.curLevel);
-        Play.Shows("sprite level_text", "number 2 ", "number 10 ", "text \"500\" at (850, 720)");
+        Play.Shows("sprite level_text", "number 2 ", "number 10 ", "text \"375\" at (850, 720)");
         Play.Hides("sprite tally_bg");
     }
 
