@@ -111,9 +111,7 @@ public class GameTests
     public void AWrongGestureGetsYouEatenUntilYouShakeFree()
     {
         ZombieGameControl zgc = Play.Start();
-        Assert.True(Play.Until(() => Play.Sign(zgc) != null));
-        Play.Do("wait 0.1");
-        Play.Gesture(Play.Sign(zgc).Contains("tap") ? "slash" : "tap");
+        Play.Miss(zgc);
         Play.Shows("sprite wrong_gesture", "fail_sfx");
         Play.Do("wait 1.2");
         Play.Shows("sprite shake", "BloodPlane", "eating_sfx");
@@ -122,9 +120,7 @@ public class GameTests
         Play.Do("shake");
         Play.Hides("sprite shake", "eating_sfx");
         Assert.Equal(2, zgc.numLives);
-        Assert.True(Play.Until(() => Play.Sign(zgc) != null));
-        Play.Do("wait 0.1");
-        Play.Gesture(Play.Sign(zgc).Contains("tap") ? "slash" : "tap");
+        Play.Miss(zgc);
         Play.Do("wait 1.2");
         Assert.Equal(1, zgc.numLives);
         Play.Shows("heartb_sfx");
@@ -197,9 +193,7 @@ public class GameTests2
     public void TheLevelTallyCountsStarsAndScoreThenTheNextLevelBegins()
     {
         ZombieGameControl zgc = Play.Start();
-        Assert.True(Play.Until(() => Play.Sign(zgc) != null));
-        Play.Do("wait 0.1");
-        Play.Gesture(Play.Sign(zgc).Contains("tap") ? "slash" : "tap");
+        Play.Miss(zgc);
         Play.Do("wait 1.2", "shake");
         for (int i = 0; i < 5; i++)
         {

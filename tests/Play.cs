@@ -93,6 +93,14 @@ static class Play
         }
     }
 
+    // Does another gesture than the zombie's sign asks for.
+    public static void Miss(ZombieGameControl zgc)
+    {
+        Assert.True(Until(() => Sign(zgc) != null));
+        Do("wait 0.1");
+        Gesture(Sign(zgc).Contains("tap") ? "slash" : "tap");
+    }
+
     // The time the zombie of this sign allows, less the extra for two fingers.
     public static float TimeAllowed(ZombieGameControl zgc, string sign)
     {
