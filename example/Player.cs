@@ -12,7 +12,7 @@ public static class Player
     public static bool Run(string line)
     {
         string[] words = line.Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-        float[] n = new float[words.Length - 1];
+        float[] n = new float[Math.Max(words.Length - 1, 0)];
         for (int i = 1; i < words.Length; i++)
         {
             if (!float.TryParse(words[i], NumberStyles.Float, CultureInfo.InvariantCulture, out n[i - 1]))
