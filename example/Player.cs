@@ -23,13 +23,13 @@ public static class Player
         switch (words.Length == 0 ? string.Empty : words[0] + "/" + n.Length)
         {
             case "tap/2":
-                Swipe(new Vector2(n[0], n[1]), new Vector2(n[0], n[1]), 2);
+                Stroke(2, t => new Vector2[] { new Vector2(n[0], n[1]) });
                 break;
             case "slash/4":
-                Swipe(new Vector2(n[0], n[1]), new Vector2(n[2], n[3]), 8);
+                Stroke(8, t => new Vector2[] { new Vector2(n[0] + (n[2] - n[0]) * t, n[1] + (n[3] - n[1]) * t) });
                 break;
             case "pinch/4":
-                Pinch(new Vector2(n[0], n[1]), n[2], n[3]);
+                Stroke(8, t => Fingers(new Vector2(n[0], n[1]), n[2] + (n[3] - n[2]) * t));
                 break;
             case "shake/0":
                 for (int i = 0; i < 8; i++)
@@ -60,28 +60,22 @@ public static class Player
         return true;
     }
 
-    // One finger: down at from, moving to to over the frames, up, then a frame with no touch.
-    static void Swipe(Vector2 from, Vector2 to, int frames)
+    // Fingers down, moving over the frames, up, then a frame with no touch; at(t) places them for t from 0 to 1.
+    static void Stroke(int frames, Func<float, Vector2[]> at)
     {
         for (int i = 0; i < frames; i++)
         {
             TouchPhase phase = i == 0 ? TouchPhase.Began : (i == frames - 1 ? TouchPhase.Ended : TouchPhase.Moved);
-            Touches(phase, from + (to - from) * (i / (float)(frames - 1)));
+            Touches(phase, at(i / (float)(frames - 1)));
         }
         Touches(TouchPhase.Ended);
     }
 
     // Two fingers about the centre, their distance going from one to the other.
-    static void Pinch(Vector2 centre, float from, float to)
+    static Vector2[] Fingers(Vector2 centre, float distance)
     {
-        const int frames = 8;
-        for (int i = 0; i < frames; i++)
-        {
-            TouchPhase phase = i == 0 ? TouchPhase.Began : (i == frames - 1 ? TouchPhase.Ended : TouchPhase.Moved);
-            Vector2 half = new Vector2((from + (to - from) * i / (frames - 1)) * 0.5f, 0);
-            Touches(phase, centre - half, centre + half);
-        }
-        Touches(TouchPhase.Ended);
+        Vector2 half = new Vector2(distance * 0.5f, 0);
+        return new Vector2[] { centre - half, centre + half };
     }
 
     static void Touches(TouchPhase phase, params Vector2[] positions)

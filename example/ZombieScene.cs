@@ -137,16 +137,14 @@ public static class ZombieScene
         gui.levelFont = Font(ui.transform, "LevelFont", numGlyphs, sim);
         gui.zombieFont = Font(ui.transform, "ZombieFont", numGlyphs, sim);
         GameObject intro = Place(ui.transform, "LevelIntro", 512, 384);
-        gui.levelText = Sprite(intro.transform, "level_text", 0, 0, 160, 48);
-        gui.killText = Sprite(intro.transform, "kill_text", 0, 0, 160, 48);
-        gui.zombiesText = Sprite(intro.transform, "zombies_text", 0, 0, 224, 48);
-        gui.levelText.transform.localPosition = gui.killText.transform.localPosition = gui.zombiesText.transform.localPosition = Vector3.zero;
+        gui.levelText = Sprite(intro.transform, "level_text", 512, 384, 160, 48);
+        gui.killText = Sprite(intro.transform, "kill_text", 512, 384, 160, 48);
+        gui.zombiesText = Sprite(intro.transform, "zombies_text", 512, 384, 224, 48);
         gui.levelText.Flags = gui.killText.Flags = gui.zombiesText.Flags = SpriteGameObject.ESpriteImageOriginFlags.ESIOF_UpperLeft;
         gui.zombiesKilledLogo = Sprite(ui.transform, "zombies_killed", 512, 480, 400, 64);
         gui.zombiesKilledTextHelper = Place(ui.transform, "ZombiesKilledNumber", 512, 400);
         gui.allLevelsCompleteGameObject = Place(ui.transform, "AllLevelsComplete", 512, 384);
-        Sprite(gui.allLevelsCompleteGameObject.transform, "all_levels_complete", 0, 0, 512, 256);
-        gui.allLevelsCompleteGameObject.transform.GetChild(0).localPosition = Vector3.zero;
+        Sprite(gui.allLevelsCompleteGameObject.transform, "all_levels_complete", 512, 384, 512, 256);
 
         GameObject tallyGO = Place(ui.transform, "LevelTally", 512, 384);
         LevelTallyScreen tally = tallyGO.AddComponent<LevelTallyScreen>();
