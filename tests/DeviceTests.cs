@@ -29,7 +29,7 @@ public class DeviceTests
     }
 
     [Fact]
-    public void StatsAreSavedWhenTheAppIsLeftAndLoadedAtStart()
+    public void StatsAreSavedWhenTheAppIsLeftAndLoadedAtItsNextStart()
     {
         ZombieGameControl zgc = Play.Start();
         string sign = Play.Kill(zgc);
@@ -43,11 +43,11 @@ public class DeviceTests
         Play.Kill(zgc);
         Play.Do("quit");
         Assert.Equal(2, PlayerPrefs.GetInt("zombiesKilledInARow", 0));
+        Assert.Contains("text \"50\" at (300, 260)", Play.NextStart("wait 4", "tap 512 200", "tap 512 320"));
         PlayerPrefs.SetInt("slashKills", 9);
         PlayerPrefs.SetInt("zombiesKilled", 49);
         zgc = ZombieScene.Load();
         Play.Do("wait 4", "tap 512 200", "tap 512 320");
-        Play.Shows("text \"50\" at (300, 260)");
         Play.Hides("sprite achieve_EA_50Kills");
         Play.Do("tap 512 100", "tap 512 100", "tap 512 340");
         Play.Kill(zgc);

@@ -1,15 +1,43 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
 // Plays the zombie scene of example/ as a player does: typed commands, and the screen read back.
 static class Play
 {
+    // The tests keep their own saved prefs beside their build, never a player's.
+    [ModuleInitializer]
+    internal static void OwnPrefs()
+    {
+        PlayerPrefs.file = Path.Combine(AppContext.BaseDirectory, "test-playerprefs.txt");
+    }
+
     public static ZombieGameControl Load()
     {
         PlayerPrefs.DeleteAll();
         ZombieGameControl zgc = ZombieScene.Load();
         Engine.Frame();
         return zgc;
+    }
+
+    // The start run anew in a process of its own on the same saved prefs; what it printed.
+    public static string NextStart(params string[] commands)
+    {
+        ProcessStartInfo start = new ProcessStartInfo("dotnet", "example.dll");
+        start.WorkingDirectory = AppContext.BaseDirectory;
+        start.Environment["PLAYER_PREFS_FILE"] = PlayerPrefs.file;
+        start.RedirectStandardInput = start.RedirectStandardOutput = true;
+        using (Process process = Process.Start(start))
+        {
+            process.StandardInput.WriteLine(string.Join("\n", commands));
+            process.StandardInput.Close();
+            string output = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+            return output;
+        }
     }
 
     public static void Do(params string[] commands)

@@ -1,8 +1,9 @@
 // Stand-in for Unity (not the engine): the device and its globals. Touches and the accelerometer
 // are set by the host each frame; a phone has no mouse or keyboard. Time, Screen, Application,
-// SystemInfo, PlayerPrefs (kept in memory), Debug (to the console) and Random.
+// SystemInfo, PlayerPrefs (kept in a file), Debug (to the console) and Random.
 using System;
 using System.Collections.Generic;
+using System.IO;
 
 namespace UnityEngine
 {
@@ -84,24 +85,57 @@ namespace UnityEngine
         public static bool autorotateToPortraitUpsideDown { get; set; }
     }
 
+    // Kept in a file, as the device keeps them: read when first used, written at each change.
     public static class PlayerPrefs
     {
-        static Dictionary<string, int> ints = new Dictionary<string, int>();
+        static Dictionary<string, int> ints;
+
+        // A setting: PLAYER_PREFS_FILE in the environment, else playerprefs.txt in the working directory.
+        public static string file { get; set; } = Environment.GetEnvironmentVariable("PLAYER_PREFS_FILE") ?? "playerprefs.txt";
+
+        static Dictionary<string, int> Ints
+        {
+            get
+            {
+                if (ints == null)
+                {
+                    ints = new Dictionary<string, int>();
+                    foreach (string line in File.Exists(file) ? File.ReadAllLines(file) : new string[0])
+                    {
+                        string[] keyValue = line.Split('=');
+                        ints[keyValue[0]] = int.Parse(keyValue[1]);
+                    }
+                }
+                return ints;
+            }
+        }
 
         public static int GetInt(string key, int defaultValue)
         {
             int value;
-            return ints.TryGetValue(key, out value) ? value : defaultValue;
+            return Ints.TryGetValue(key, out value) ? value : defaultValue;
         }
 
         public static void SetInt(string key, int value)
         {
-            ints[key] = value;
+            Ints[key] = value;
+            Write();
         }
 
         public static void DeleteAll()
         {
-            ints.Clear();
+            Ints.Clear();
+            Write();
+        }
+
+        static void Write()
+        {
+            List<string> lines = new List<string>();
+            foreach (KeyValuePair<string, int> kv in ints)
+            {
+                lines.Add(kv.Key + "=" + kv.Value);
+            }
+            File.WriteAllLines(file, lines);
         }
     }
 
