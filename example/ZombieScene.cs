@@ -60,6 +60,8 @@ public static class ZombieScene
         zgc.zombieCamScript = zombieCamScript;
         zgc.zombieCamera = zombieCam;
         zgc.zombieStartPos = new GameObject("ZombieStartPos").transform;
+        // The intro clip brings the camera to the first zombie's place, from a little before it.
+        zombieCamGO.animation.clip.SetCurve("", typeof(Transform), "localPosition.x", AnimationCurve.Linear(0f, zgc.zombieStartPos.position.x - 256f, 2f, zgc.zombieStartPos.position.x));
         zgc.zombieHeadBaseMaterial = new Material("zombieHead");
         zgc.zombieShirtBaseMaterial = new Material("zombieShirt");
         zgc.zombieLegsBaseMaterial = new Material("zombieLegs");

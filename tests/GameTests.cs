@@ -190,7 +190,7 @@ public class GameTests2
     }
 
     [Fact]
-    public void TheLevelTallyCountsStarsAndScoreThenTheNextLevelBegins()
+    public void TheLevelTallyCountsStarsAndScoreThenTheNextLevelBeginsAtItsFirstZombie()
     {
         ZombieGameControl zgc = Play.Start();
         Play.Miss(zgc);
@@ -209,6 +209,8 @@ public class GameTests2
         Assert.Equal(1, zgc.curLevel);
         Play.Shows("sprite level_text", "number 2 ", "number 10 ", "text \"375\" at (850, 720)");
         Play.Hides("sprite tally_bg");
+        Assert.True(Play.Until(() => Play.Sign(zgc) != null));
+        Play.Shows("zombie Base at (512, 384)");
     }
 
     [Fact]

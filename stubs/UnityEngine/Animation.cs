@@ -1,5 +1,7 @@
-// Stand-in for Unity (not the engine): legacy Animation with named states. A clip is a name and
-// a length (no curves): a state plays for its clip's length, then stops unless it loops.
+// Stand-in for Unity (not the engine): legacy Animation with named states. A clip is a name, a
+// length and maybe straight-line curves on its object's local position: a state plays for its
+// clip's length, then stops unless it loops.
+using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -7,10 +9,59 @@ namespace UnityEngine
 {
     public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 
+    // A straight line from one key to the other, held before the first and after the last.
+    public class AnimationCurve
+    {
+        float timeStart, valueStart, timeEnd, valueEnd;
+
+        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
+        {
+            AnimationCurve curve = new AnimationCurve();
+            curve.timeStart = timeStart;
+            curve.valueStart = valueStart;
+            curve.timeEnd = timeEnd;
+            curve.valueEnd = valueEnd;
+            return curve;
+        }
+
+        internal float Evaluate(float time)
+        {
+            return valueStart + (valueEnd - valueStart) * Mathf.Clamp01((time - timeStart) / (timeEnd - timeStart));
+        }
+    }
+
     public class AnimationClip : Object
     {
         public float length { get; set; }
         public WrapMode wrapMode { get; set; }
+        Dictionary<string, AnimationCurve> curves = new Dictionary<string, AnimationCurve>();
+
+        // Only curves on the clip's own object (relativePath "") and its localPosition.x, .y or .z.
+        public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
+        {
+            curves[propertyName] = curve;
+        }
+
+        // Sets the object's local position from the curves at that time of the clip.
+        internal void Sample(Transform transform, float time)
+        {
+            foreach (KeyValuePair<string, AnimationCurve> c in curves)
+            {
+                float value = c.Value.Evaluate(time);
+                if (c.Key == "localPosition.x")
+                {
+                    transform.localPosition.x = value;
+                }
+                else if (c.Key == "localPosition.y")
+                {
+                    transform.localPosition.y = value;
+                }
+                else
+                {
+                    transform.localPosition.z = value;
+                }
+            }
+        }
     }
 
     public class AnimationState
@@ -109,7 +160,8 @@ namespace UnityEngine
             return copy;
         }
 
-        // A looping state wraps; a clamped one holds its end; any other stops and rewinds.
+        // A state's curves are sampled as it plays and held at its end. A looping state wraps; a
+        // clamped one holds its end; any other stops and rewinds.
         internal override void EngineUpdate()
         {
             foreach (AnimationState s in states)
@@ -119,6 +171,7 @@ namespace UnityEngine
                     continue;
                 }
                 s.time += Time.deltaTime;
+                s.clip.Sample(transform, s.time);
                 if (s.time >= s.clip.length)
                 {
                     if (s.clip.wrapMode == WrapMode.Loop || s.clip.wrapMode == WrapMode.PingPong)
