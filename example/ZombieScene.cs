@@ -3,12 +3,13 @@ using UnityEngine;
 
 // Builds the zombie scene the way Unity loads it from the scene file: every object that the scripts'
 // public fields name, with its components and fields set, each screen in front of its own camera.
-// Art and sound are blank placeholders: an atlas image is a name and a pixel size, a clip a name
-// and a length.
+// Art and sound are blank placeholders: an atlas image is a name and a pixel size, placed shelf by
+// shelf in an atlas of 2048 x 2048 pixels, a clip a name and a length.
 public static class ZombieScene
 {
     static List<TextureDesc> atlas;
     static ScriptableScript script;
+    static int shelfX, shelfY, shelfHeight;
 
     // Sounds the game plays by name; the ones that loop are played looping by the code itself.
     static readonly string[] soundNames = {
@@ -28,9 +29,13 @@ public static class ZombieScene
     {
         Engine.BeginScene();
         atlas = new List<TextureDesc>();
+        shelfX = shelfY = shelfHeight = 0;
 
         SpriteImageMgr sim = new GameObject("SpriteImageMgr").AddComponent<SpriteImageMgr>();
         sim.spriteScript = script = ScriptableObject.CreateInstance<ScriptableScript>();
+        script.atlasMaterial = new Material("atlas");
+        script.atlasMaterial.mainTexture = new Texture();
+        script.atlasMaterial.mainTexture.width = script.atlasMaterial.mainTexture.height = 2048;
         SoundMgr soundMgr = new GameObject("SoundMgr").AddComponent<SoundMgr>();
         List<AudioClip> sounds = new List<AudioClip>();
         foreach (string s in soundNames)
@@ -320,6 +325,16 @@ public static class ZombieScene
             td.TextureName = name;
             td.Width = w;
             td.Height = h;
+            if (shelfX + w > script.atlasMaterial.mainTexture.width)
+            {
+                shelfX = 0;
+                shelfY += shelfHeight;
+                shelfHeight = 0;
+            }
+            td.X = shelfX;
+            td.Y = shelfY;
+            shelfX += w;
+            shelfHeight = System.Math.Max(shelfHeight, h);
             atlas.Add(td);
             script.textureDescriptionArray = atlas.ToArray();
             index = atlas.Count - 1;

@@ -156,6 +156,5 @@ public class TallyUp : MonoBehaviour {
 	void OnMouseUp() {
 		changed = true;
 		EndTallyup();
-		NotifyListeners();
 	}
 }

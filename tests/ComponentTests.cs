@@ -29,13 +29,17 @@ public class ComponentTests : IMoveGoStartedCallBack, IMoveStartedCallBack
         return clip;
     }
 
-    // A scene whose atlas holds square images of 32 pixels, one per name.
+    // A scene whose atlas of 1024 x 64 pixels holds square images of 32 pixels, one per name, in a row.
     static void Atlas(params string[] images)
     {
         Engine.BeginScene();
         SpriteImageMgr sim = new GameObject("sim").AddComponent<SpriteImageMgr>();
         sim.spriteScript = ScriptableObject.CreateInstance<ScriptableScript>();
-        sim.spriteScript.textureDescriptionArray = Array.ConvertAll(images, n => { TextureDesc t = new TextureDesc(); t.TextureName = n; t.Width = t.Height = 32; return t; });
+        sim.spriteScript.textureDescriptionArray = Array.ConvertAll(images, n => { TextureDesc t = new TextureDesc(); t.TextureName = n; t.X = 32 * Array.IndexOf(images, n); t.Width = t.Height = 32; return t; });
+        sim.spriteScript.atlasMaterial = new Material("atlas");
+        sim.spriteScript.atlasMaterial.mainTexture = new Texture();
+        sim.spriteScript.atlasMaterial.mainTexture.width = 1024;
+        sim.spriteScript.atlasMaterial.mainTexture.height = 64;
     }
 
     [Fact]
@@ -256,7 +260,11 @@ public class ComponentTests : IMoveGoStartedCallBack, IMoveStartedCallBack
 
         SpriteGameObject sgo = SpriteGameObject.CreateSpriteGameObject("wide", true);
         Assert.Equal(64, sgo.width);
-        Assert.Equal("(0.0, 0.0, 0.0)", sgo.GetComponent<MeshFilter>().sharedMesh.bounds.center.ToString());
+        Mesh quad = sgo.GetComponent<MeshFilter>().sharedMesh;
+        Assert.Equal("(0.0, 0.0, 0.0)", quad.bounds.center.ToString());
+        // the quad shows the image's place in the atlas, drawn with the atlas's material
+        Assert.Equal(new Vector2[] { new Vector2(0.3125f, 1f), new Vector2(0.375f, 1f), new Vector2(0.375f, 0.5f), new Vector2(0.3125f, 0.5f) }, quad.uv);
+        Assert.Same(atlas.atlasMaterial, sgo.renderer.sharedMaterial);
         sgo.Flags = SpriteGameObject.ESpriteImageOriginFlags.ESIOF_UpperLeft;
         Assert.Equal("(32.0, -16.0, 0.0)", sgo.GetComponent<MeshFilter>().sharedMesh.bounds.center.ToString());
         sgo.CreateAnimation(new int[] { 1, 2, 3 }, "count", WrapMode.Loop);
@@ -269,6 +277,8 @@ public class ComponentTests : IMoveGoStartedCallBack, IMoveStartedCallBack
         }
         Assert.Equal(new string[] { "num_1", "num_2", "num_3" }, new HashSet<string>(shown));
         Assert.Equal(32, sgo.width);
+        // each frame rebuilds the one quad of the sprite, no new mesh
+        Assert.Same(quad, sgo.GetComponent<MeshFilter>().sharedMesh);
         SpriteGameObject.DestroyGameObject(sgo);
         Assert.False(sgo);
 

@@ -160,6 +160,17 @@ public class GameTests2
         }
     }
 
+    // Hears when a tally is told done, and whether it was.
+    class TallyProbe : MonoBehaviour
+    {
+        public string told = string.Empty;
+
+        void Tallyed(TallyUp tu)
+        {
+            told += tu.DoneTallying() ? "done " : "counting ";
+        }
+    }
+
     static GestureFSM.EGesture Recognize(GestureProbe probe, string command)
     {
         probe.gestures.Reset();
@@ -202,9 +213,12 @@ public class GameTests2
         Play.Do("wait 1.5");
         Play.Shows("sprite tally_bg", "sprite star at (412, 440)", "sprite star at (512, 440)", "sprite new_high_score", "tally_loop");
         Play.Hides("sprite star at (612, 440)");
+        TallyProbe probe = new GameObject("probe").AddComponent<TallyProbe>();
+        zgc.gameUserInterface.levelTallyScreen.totalScoreTally.AddListener(probe.gameObject);
         Play.Do("tap 512 340");
         Play.Shows("number 375 ", "tally_end");
         Play.Hides("tally_loop");
+        Assert.Equal("done ", probe.told);
         Play.Do("wait 2.5");
         Assert.Equal(1, zgc.curLevel);
         Play.Shows("sprite level_text", "number 2 ", "number 10 ", "text \"375\" at (850, 720)");

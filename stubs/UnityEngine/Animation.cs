@@ -1,6 +1,6 @@
 // Stand-in for Unity (not the engine): legacy Animation with named states. A clip is a name, a
-// length and maybe straight-line curves on its object's local position: a state plays for its
-// clip's length, then stops unless it loops.
+// length and maybe straight-line curves: a state plays for its clip's length, then stops unless it
+// loops. Of the curves only those on the object's local position move anything.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,7 +12,7 @@ namespace UnityEngine
     // A straight line from one key to the other, held before the first and after the last.
     public class AnimationCurve
     {
-        float timeStart, valueStart, timeEnd, valueEnd;
+        internal float timeStart, valueStart, timeEnd, valueEnd;
 
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
@@ -32,11 +32,27 @@ namespace UnityEngine
 
     public class AnimationClip : Object
     {
-        public float length { get; set; }
+        float placeholderLength;
         public WrapMode wrapMode { get; set; }
         Dictionary<string, AnimationCurve> curves = new Dictionary<string, AnimationCurve>();
 
-        // Only curves on the clip's own object (relativePath "") and its localPosition.x, .y or .z.
+        // Read-only to the scripts, as in Unity: the end of the clip's curves, or the length the scene
+        // gives a placeholder clip.
+        public float length
+        {
+            get
+            {
+                float end = placeholderLength;
+                foreach (AnimationCurve c in curves.Values)
+                {
+                    end = Math.Max(end, c.timeEnd);
+                }
+                return end;
+            }
+            internal set { placeholderLength = value; }
+        }
+
+        // Curves on the clip's own object (relativePath ""); its localPosition.x, .y or .z is sampled.
         public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
         {
             curves[propertyName] = curve;
@@ -56,7 +72,7 @@ namespace UnityEngine
                 {
                     transform.localPosition.y = value;
                 }
-                else
+                else if (c.Key == "localPosition.z")
                 {
                     transform.localPosition.z = value;
                 }

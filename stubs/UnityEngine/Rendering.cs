@@ -4,9 +4,17 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+    // An image is its size: no pixels.
+    public class Texture : Object
+    {
+        public int width { get; set; }
+        public int height { get; set; }
+    }
+
     public class Material : Object
     {
         Dictionary<string, Color> colors = new Dictionary<string, Color>();
+        public Texture mainTexture;
 
         public Material(string name)
         {
@@ -52,6 +60,7 @@ namespace UnityEngine
     public class Mesh : Object
     {
         public Vector3[] vertices = new Vector3[0];
+        public Vector2[] uv = new Vector2[0];
         public int[] triangles = new int[0];
 
         // The box around the vertices.

@@ -18,11 +18,13 @@ public class SpriteGameObject : MonoBehaviour
 
     public string imageName;
     public AnimDesc[] animDesc = new AnimDesc[ 0 ];
+    public float frame;     // the frame clips' curve plays it from 0 to their frame count: the curve gives a clip its length
 
     private ESpriteImageOriginFlags flags;
     private SpriteImageMgr sim;
     private Dictionary<AnimationClip, int[]> frameClips = new Dictionary<AnimationClip, int[]>();
     private AnimationState frameState;
+    private Mesh quad;
 
     public ESpriteImageOriginFlags Flags
     {
@@ -55,6 +57,7 @@ public class SpriteGameObject : MonoBehaviour
     {
         SpriteGameObject sgo = new GameObject( imageName ).AddComponent<SpriteGameObject>();
         sgo.imageName = imageName;
+        sgo.renderer.sharedMaterial = sgo.Atlas().atlasMaterial;
         sgo.BuildQuad();
         sgo.Visible = visible;
         return sgo;
@@ -69,7 +72,7 @@ public class SpriteGameObject : MonoBehaviour
     {
         AnimationClip clip = new AnimationClip();
         clip.name = name;
-        clip.length = frames.Length / cFramesPerSecond;
+        clip.SetCurve( "", typeof( SpriteGameObject ), "frame", AnimationCurve.Linear( 0f, 0f, frames.Length / cFramesPerSecond, frames.Length ) );
         clip.wrapMode = wrapMode;
         animation.AddClip( clip, name );
         frameClips[ clip ] = frames;
@@ -98,8 +101,20 @@ public class SpriteGameObject : MonoBehaviour
         float x = ( flags == ESpriteImageOriginFlags.ESIOF_Center ) ? -w * 0.5f : 0f;
         float y = ( flags == ESpriteImageOriginFlags.ESIOF_Center ) ? h * 0.5f : 0f;
 
-        Mesh mesh = new Mesh();
+        // the image's place in the atlas, from its upper left; v counts up from the atlas's bottom
+        TextureDesc td = Texture();
+        float atlasWidth = Atlas().atlasMaterial.mainTexture.width;
+        float atlasHeight = Atlas().atlasMaterial.mainTexture.height;
+        float u0 = td.X / atlasWidth, u1 = ( td.X + w ) / atlasWidth;
+        float v0 = 1f - ( td.Y + h ) / atlasHeight, v1 = 1f - td.Y / atlasHeight;
+
+        if ( !quad )
+        {
+            quad = new Mesh();
+        }
+        Mesh mesh = quad;
         mesh.vertices = new Vector3[] { new Vector3( x, y, 0 ), new Vector3( x + w, y, 0 ), new Vector3( x + w, y - h, 0 ), new Vector3( x, y - h, 0 ) };
+        mesh.uv = new Vector2[] { new Vector2( u0, v1 ), new Vector2( u1, v1 ), new Vector2( u1, v0 ), new Vector2( u0, v0 ) };
         mesh.triangles = new int[] { 0, 1, 2, 0, 2, 3 };
         GetComponent<MeshFilter>().sharedMesh = mesh;
 
