@@ -463,6 +463,10 @@ public class Zombie : MonoBehaviour
         
 		public override void DoBeforeLeaving(Zombie z)
         {
+			if (z.gestureFSM.GetGesture() != z.desiredMove)
+			{
+				return;		// too slow or the wrong gesture: no hit
+			}
 			string soundPlay = string.Empty;
 			if (z.gestureFSM.GetGesture() == GestureFSM.EGesture.EG_Slash)
 			{
@@ -544,7 +548,7 @@ public class Zombie : MonoBehaviour
 		{
 			z.soundMgr.StopSound(new string[] { "ZombieIdleA_sfx", "ZombieIdleB_sfx_1" });
 			
-			z.timeAllowed = 1.5f;
+			z.sleepWait = 1.5f;
 		}
 		public override void DoBeforeLeaving (Zombie z)
 		{

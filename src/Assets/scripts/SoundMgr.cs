@@ -27,6 +27,7 @@ public class AndroidMediaBackgroundAudioPlayer
         // Setup the android Media player and Open the stream
         m_mediaPlayer = new AndroidJavaObject( "android.media.MediaPlayer" );
         m_mediaPlayer.Call( "setDataSource", fd, afd.Call<long>( "getStartOffset" ), afd.Call<long>( "getLength" ) );
+        afd.Call( "close" );
         m_mediaPlayer.Call( "prepare" );
         m_mediaPlayer.Call( "setLooping", true );
         m_lastStreamName = fileName;

@@ -474,6 +474,7 @@ public class ZombieGameControl : MonoBehaviour, ISwitchScreen
       }
 
       GestureFSM.EGesture[] gestureArr = gestList.ToArray();
+      gc.desiredGesture = gestureArr[gestureArr.Length - 1];    // the blow that kills it
       float extraTime = 0;
       if (gestureArr[0] == GestureFSM.EGesture.EG_Expand ||
           gestureArr[0] == GestureFSM.EGesture.EG_Squish) {
@@ -481,7 +482,7 @@ public class ZombieGameControl : MonoBehaviour, ISwitchScreen
       }
       gc.closestZombie.DoAttack(gc, gestureArr, gc.timeText, gc.curKillTimeAllowed + extraTime, gc.curZombieDeathAnimTime);
       if (gc.doGestureText)
-        gc.doGestureText.text = gc.desiredGesture.ToString();
+        gc.doGestureText.text = string.Join(" ", gestList.ConvertAll(g => g.ToString()).ToArray());
     }
     public override void DoBeforeLeaving(ZombieGameControl gc) {
       gc.sleepWait = 2.0f;

@@ -9,7 +9,16 @@ public class CStreamHelper
 		byte[] buffer = new byte[count];
 		try
 		{
-			stream.Read(buffer, 0, (int)count);
+			int read = 0;
+			while (read < count)
+			{
+				int n = stream.Read(buffer, read, (int)count - read);
+				if (n == 0)
+				{
+					throw new EndOfStreamException();
+				}
+				read += n;
+			}
 		}
 		catch (IOException)
 		{
