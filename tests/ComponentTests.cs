@@ -280,7 +280,7 @@ public class ComponentTests : IMoveGoStartedCallBack, IMoveStartedCallBack
         // each frame rebuilds the one quad of the sprite, no new mesh
         Assert.Same(quad, sgo.GetComponent<MeshFilter>().sharedMesh);
         SpriteGameObject.DestroyGameObject(sgo);
-        Assert.False(sgo);
+        Assert.False(sgo || quad);
 
         Assert.Equal(96, font.GetNumWidth(407));
         GameObject num = font.CreateNum(407);

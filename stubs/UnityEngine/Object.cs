@@ -143,6 +143,10 @@ namespace UnityEngine
                 ((Component)obj).gameObject.components.Remove((Component)obj);
                 obj.destroyed = true;
             }
+            else if (obj)
+            {
+                obj.destroyed = true;
+            }
         }
 
         public static Object FindObjectOfType(Type type)

@@ -65,6 +65,7 @@ public class SpriteGameObject : MonoBehaviour
 
     public static void DestroyGameObject( SpriteGameObject sgo )
     {
+        Destroy( sgo.quad );
         Destroy( sgo.gameObject );
     }
 
