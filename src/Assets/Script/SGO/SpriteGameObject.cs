@@ -97,15 +97,16 @@ public class SpriteGameObject : MonoBehaviour
 
     void BuildQuad()
     {
-        float w = width;
-        float h = height;
+        TextureDesc td = Texture();
+        float w = td.Width;
+        float h = td.Height;
         float x = ( flags == ESpriteImageOriginFlags.ESIOF_Center ) ? -w * 0.5f : 0f;
         float y = ( flags == ESpriteImageOriginFlags.ESIOF_Center ) ? h * 0.5f : 0f;
 
         // the image's place in the atlas, from its upper left; v counts up from the atlas's bottom
-        TextureDesc td = Texture();
-        float atlasWidth = Atlas().atlasMaterial.mainTexture.width;
-        float atlasHeight = Atlas().atlasMaterial.mainTexture.height;
+        UnityEngine.Texture atlasImage = Atlas().atlasMaterial.mainTexture;
+        float atlasWidth = atlasImage.width;
+        float atlasHeight = atlasImage.height;
         float u0 = td.X / atlasWidth, u1 = ( td.X + w ) / atlasWidth;
         float v0 = 1f - ( td.Y + h ) / atlasHeight, v1 = 1f - td.Y / atlasHeight;
 
