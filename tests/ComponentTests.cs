@@ -329,7 +329,7 @@ public class ComponentTests : IMoveGoStartedCallBack, IMoveStartedCallBack
         fsm.AddState(b);
         fsm.AddState(c);
         bool go = false;
-        FSMState<List<string>>.TranstionDelegate toB = () => go, toC = () => go;
+        FSMState<List<string>>.TransitionDelegate toB = () => go, toC = () => go;
         a.AddTransition(toB, b);
         a.AddTransition(toC, c);
         fsm.Update(log);

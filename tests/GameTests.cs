@@ -180,7 +180,7 @@ public class GameTests2
     }
 
     [Fact]
-    public void GesturesAreTellApartAndATouchOnAButtonOrTheBirdIsNone()
+    public void GesturesAreToldApartAndATouchOnAButtonOrTheBirdIsNone()
     {
         ZombieGameControl zgc = Play.Load();
         GestureProbe probe = new GameObject("probe").AddComponent<GestureProbe>();

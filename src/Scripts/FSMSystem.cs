@@ -2,13 +2,13 @@ using UnityEngine;
 using System.Collections.Generic;
 
 public abstract class FSMState<T> {
-    public delegate bool TranstionDelegate();
+    public delegate bool TransitionDelegate();
 
     public enum EState {
         NullState = 0
     }
 
-    public void AddTransition(TranstionDelegate td, FSMState<T> id) {
+    public void AddTransition(TransitionDelegate td, FSMState<T> id) {
         if (td == null) {
             Debug.LogError("FSMState ERROR: NullTransition is not allowed for a real transition");
             return;
@@ -20,7 +20,7 @@ public abstract class FSMState<T> {
         map.Add(td, id);
     }
 
-    public void DeleteTransition(TranstionDelegate trans) {
+    public void DeleteTransition(TransitionDelegate trans) {
         if (map.ContainsKey(trans)) {
             map.Remove(trans);
             return;
@@ -30,7 +30,7 @@ public abstract class FSMState<T> {
     }
 
     // This method returns the target state the machine has to go in case a transition occurs
-    public FSMState<T> GetOutputState(TranstionDelegate trans) {
+    public FSMState<T> GetOutputState(TransitionDelegate trans) {
         if (map.ContainsKey(trans)) {
             return map[trans];
         }
@@ -41,9 +41,9 @@ public abstract class FSMState<T> {
     public virtual void DoBeforeLeaving(T t) { }
     public virtual void Update(T t) { }
 
-    public bool Transition(T t, out TranstionDelegate trans) {
+    public bool Transition(T t, out TransitionDelegate trans) {
         trans = null;
-        foreach (KeyValuePair<TranstionDelegate, FSMState<T>> a in map) {
+        foreach (KeyValuePair<TransitionDelegate, FSMState<T>> a in map) {
             if (a.Key()) {
                 trans = a.Key;
                 return true;
@@ -52,14 +52,14 @@ public abstract class FSMState<T> {
         return false;
     }
 
-    protected Dictionary<TranstionDelegate, FSMState<T>> map = new Dictionary<TranstionDelegate, FSMState<T>>();
+    protected Dictionary<TransitionDelegate, FSMState<T>> map = new Dictionary<TransitionDelegate, FSMState<T>>();
 
 }
 
 public class FSMSystem<T> {
     private List<FSMState<T>> states;
     private FSMState<T> currentState;
-    private bool initalized;
+    private bool initialized;
 
     public FSMSystem() {
         states = new List<FSMState<T>>();
@@ -111,7 +111,7 @@ public class FSMSystem<T> {
         Debug.LogError("FSM ERROR: Impossible to delete state " + s.ToString() + ". It was not on the list of states");
     }
 
-    public void PerformTransition(FSMState<T>.TranstionDelegate td, T t) {
+    public void PerformTransition(FSMState<T>.TransitionDelegate td, T t) {
         // Check for NullTransition before changing the current state
         if (td == null) {
             Debug.LogError("FSM ERROR: NullTransition is not allowed for a real transition");
@@ -138,18 +138,18 @@ public class FSMSystem<T> {
 
     public void SetCurrentState(FSMState<T> state) {
         currentState = state;
-        initalized = false;
+        initialized = false;
     }
 
     public void Update(T t) {
-        if (!initalized) {
-            initalized = true;
+        if (!initialized) {
+            initialized = true;
             currentState.DoBeforeEntering(t);
         }
 
         currentState.Update(t);
 
-        FSMState<T>.TranstionDelegate trans = null;
+        FSMState<T>.TransitionDelegate trans = null;
 
         if (currentState.Transition(t, out trans)) {
             PerformTransition(trans, t);

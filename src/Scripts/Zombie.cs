@@ -426,9 +426,9 @@ public class Zombie : MonoBehaviour
     }
 
 	/** DISPLAY DESIRED ATTACK STATE */
-    internal class DisplayDesiredAttachState : FSMState<Zombie>
+    internal class DisplayDesiredAttackState : FSMState<Zombie>
     {
-        public DisplayDesiredAttachState()
+        public DisplayDesiredAttackState()
         {
         }
 
@@ -767,7 +767,7 @@ public class Zombie : MonoBehaviour
 
         initState = new InitState();
         startState = new StartState();
-        DisplayDesiredAttachState displayDesired = new DisplayDesiredAttachState();
+        DisplayDesiredAttackState displayDesired = new DisplayDesiredAttackState();
         WaitForGesture waitForGesture = new WaitForGesture();
         ShakeReactGesture shakeReact = new ShakeReactGesture();
         DieState die = new DieState();

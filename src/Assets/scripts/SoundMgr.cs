@@ -11,7 +11,7 @@ public class AndroidMediaBackgroundAudioPlayer
     {
     }
 
-    public void Iniialize( string fileName )
+    public void Initialize( string fileName )
     {
         m_isPlaying = false;
 
@@ -85,7 +85,7 @@ public class AndroidMediaBackgroundAudioPlayer
             GL.InvalidateState();
             if ( m_isPlaying && null == m_mediaPlayer )
             {
-                Iniialize( m_lastStreamName );
+                Initialize( m_lastStreamName );
                 Play();
             }
         }
@@ -132,7 +132,7 @@ public class SoundMgr : MonoBehaviour
         if ( null != androidPlayer )
         {
             androidPlayer.OnDestroy();
-            androidPlayer.Iniialize( fname );
+            androidPlayer.Initialize( fname );
             androidPlayer.Play();
         }
     }

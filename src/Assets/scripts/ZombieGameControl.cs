@@ -34,7 +34,7 @@ public class ZombieGameControl : MonoBehaviour, ISwitchScreen
   public GameObject zombiePrefab;
   Queue<Zombie> zombieQueue;
   List<GameObject> zombieProxyList;  // empty game objects that are placed in a line. Once a proxy object
-  public  int zombieIndex;                    // enters our screen, we recylcle it from the zombieQueue    
+  public  int zombieIndex;                    // enters our screen, we recycle it from the zombieQueue    
   List<GameObject> zombieOnScreenList;
   private float curKillTimeAllowed;
   private float killTimeDelta;
@@ -100,7 +100,7 @@ public class ZombieGameControl : MonoBehaviour, ISwitchScreen
     }
   }   
   SLevelDesc[] levelDesc = new SLevelDesc[] {
-    /*   zomcount   velMult  mintime mantime  min/max  boss-gest count bossGest        bossFinalGest*/
+    /*   zomcount   velMult  mintime maxtime  min/max  boss-gest count bossGest        bossFinalGest*/
       new SLevelDesc(5, 1f, 1.5f, 3.0f, 1.5f, 1.75f, 5, GestureFSM.EGesture.EG_Tap, GestureFSM.EGesture.EG_Slash),
       new SLevelDesc(10, 1.5f, 1.5f, 3.0f, 1.5f, 1.75f, 0, GestureFSM.EGesture.EG_None, GestureFSM.EGesture.EG_None),
       new SLevelDesc(15, 2.5f, 1.5f, 3.0f, 1.5f, 1.75f, 0, GestureFSM.EGesture.EG_None, GestureFSM.EGesture.EG_None),
