@@ -34,7 +34,7 @@ public class TimeLeftMeter : MonoBehaviour {
 		get { return show; }
 		set { 
 			show = value; 
-			Hide(show);
+			ShowHide(show);
 		}
 	}
 
@@ -52,9 +52,9 @@ public class TimeLeftMeter : MonoBehaviour {
 		}
 	}
 
-	private void Hide(bool hide) {
-		renderer.enabled = hide;
-		zombiesRemainingText.renderer.enabled = hide;
+	private void ShowHide(bool show) {
+		renderer.enabled = show;
+		zombiesRemainingText.renderer.enabled = show;
 	}
 
 	public int ZombiesRemaining {

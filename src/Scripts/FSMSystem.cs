@@ -8,7 +8,7 @@ public abstract class FSMState<T> {
         NullState = 0
     }
 
-    public void AddTransition(TransitionDelegate td, FSMState<T> id) {
+    public void AddTransition(TransitionDelegate td, FSMState<T> state) {
         if (td == null) {
             Debug.LogError("FSMState ERROR: NullTransition is not allowed for a real transition");
             return;
@@ -17,7 +17,7 @@ public abstract class FSMState<T> {
         if (map.ContainsKey(td)) {
             return;
         }
-        map.Add(td, id);
+        map.Add(td, state);
     }
 
     public void DeleteTransition(TransitionDelegate trans) {

@@ -114,10 +114,10 @@ public class GameUserInterface : MonoBehaviour {
         }
 
         if (show) {
-            GameObject woot = totalScoreFont.CreateNum(numKilled);
-            woot.transform.parent = zombiesKilledTextHelper.transform;
-            woot.transform.localPosition = new Vector3(0, 0, -5f);
-            woot.transform.localScale = Vector3.one;
+            GameObject zombiesKilledNum = totalScoreFont.CreateNum(numKilled);
+            zombiesKilledNum.transform.parent = zombiesKilledTextHelper.transform;
+            zombiesKilledNum.transform.localPosition = new Vector3(0, 0, -5f);
+            zombiesKilledNum.transform.localScale = Vector3.one;
         }
     }
 

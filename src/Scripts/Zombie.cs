@@ -626,7 +626,7 @@ public class Zombie : MonoBehaviour
         {
         }
 
-        public override void Update(Zombie gc)
+        public override void Update(Zombie z)
         {
         }
     }

@@ -52,13 +52,13 @@ public class ZombieCamera : MonoBehaviour
     /** INIT STATE */
     internal class InitState : FSMState<ZombieCamera>
     {
-        public override void DoBeforeEntering(ZombieCamera det)
+        public override void DoBeforeEntering(ZombieCamera zc)
         {
 			// Start the camera here
-			det.moving = false;
-			det.startMoving = false;
+			zc.moving = false;
+			zc.startMoving = false;
         }
-        public override void DoBeforeLeaving(ZombieCamera det)
+        public override void DoBeforeLeaving(ZombieCamera zc)
         {
         }
     }
@@ -66,28 +66,28 @@ public class ZombieCamera : MonoBehaviour
     /** MOVING STATE */
     internal class MoveToState : FSMState<ZombieCamera>
     {
-        public override void DoBeforeEntering(ZombieCamera det)
+        public override void DoBeforeEntering(ZombieCamera zc)
         {
-			det.moving = true;
+			zc.moving = true;
         }
-        public override void DoBeforeLeaving(ZombieCamera det)
+        public override void DoBeforeLeaving(ZombieCamera zc)
         {
-			det.startMoving = false;
+			zc.startMoving = false;
         }
 
-        public override void Update(ZombieCamera det)
+        public override void Update(ZombieCamera zc)
         {
-			Vector3 dir = det.targetPos - det.transform.position;
-			float travelAmount = det.velocity * Time.deltaTime;
+			Vector3 dir = zc.targetPos - zc.transform.position;
+			float travelAmount = zc.velocity * Time.deltaTime;
 			if (dir.magnitude <= travelAmount)
 			{
-				det.transform.position = det.targetPos;
-				det.moving = false;
+				zc.transform.position = zc.targetPos;
+				zc.moving = false;
 			}
 			else
 			{
 				dir.Normalize();
-				det.transform.position += dir * travelAmount;
+				zc.transform.position += dir * travelAmount;
 			}
         }
 	}

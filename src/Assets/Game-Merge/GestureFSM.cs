@@ -27,7 +27,7 @@ public class GestureFSM
 			g.sleepWait = 1/30f;
 		}
 		
-		public override void DoBeforeLeaving( GestureFSM z )
+		public override void DoBeforeLeaving( GestureFSM g )
 		{
 			
 		}
@@ -43,7 +43,7 @@ public class GestureFSM
 			g.singleTouchBegan = false;
 		}
 		
-		public override void DoBeforeLeaving( GestureFSM z )
+		public override void DoBeforeLeaving( GestureFSM g )
 		{
 			
 		}
@@ -61,7 +61,7 @@ public class GestureFSM
 				g.touchStartPoint = Input.mousePosition;
 		}
 		
-		public override void DoBeforeLeaving( GestureFSM z )
+		public override void DoBeforeLeaving( GestureFSM g )
 		{
 			
 		}
@@ -77,7 +77,7 @@ public class GestureFSM
 				g.touchCenterPoint = (Input.touches[0].position + Input.touches[1].position) * 0.5f;
 		}
 		
-		public override void DoBeforeLeaving( GestureFSM z )
+		public override void DoBeforeLeaving( GestureFSM g )
 		{
 			
 		}
@@ -93,7 +93,7 @@ public class GestureFSM
 			g.sleepWait = 2f;
 		}
 		
-		public override void DoBeforeLeaving( GestureFSM z )
+		public override void DoBeforeLeaving( GestureFSM g )
 		{
 			
 		}
@@ -109,7 +109,7 @@ public class GestureFSM
 			g.sleepWait = 2f;
 		}
 		
-		public override void DoBeforeLeaving( GestureFSM z )
+		public override void DoBeforeLeaving( GestureFSM g )
 		{
 			
 		}
@@ -125,7 +125,7 @@ public class GestureFSM
 			g.sleepWait = 2f;
 		}
 		
-		public override void DoBeforeLeaving( GestureFSM z )
+		public override void DoBeforeLeaving( GestureFSM g )
 		{
 			
 		}
@@ -141,7 +141,7 @@ public class GestureFSM
 			g.sleepWait = 2f;
 		}
 		
-		public override void DoBeforeLeaving( GestureFSM z )
+		public override void DoBeforeLeaving( GestureFSM g )
 		{
 			
 		}

@@ -266,7 +266,7 @@ public class ZombieGameControl : MonoBehaviour, ISwitchScreen
       switch(gesture) {
         case GestureFSM.EGesture.EG_Slash:
           slashKills++;
-          if (slashKills >= cNumProxies) {
+          if (slashKills >= 10) {
             RecordAchievement(EAchievements.EA_10Slashes);
           }
           break;
@@ -803,7 +803,7 @@ public class ZombieGameControl : MonoBehaviour, ISwitchScreen
     TallyLevelState tallyLevelState = new TallyLevelState();
     TallyZombiesKilledState tallyZombiesKilledState = new TallyZombiesKilledState();
     TallyLevelFinishedGameState tallyLevelFinishedGameState = new TallyLevelFinishedGameState();
-    GotoNextZombieState zombieShakeState = new GotoNextZombieState();
+    GotoNextZombieState gotoNextZombieState = new GotoNextZombieState();
     RemoveALifeState removeALifeState = new RemoveALifeState();
     KilledTheZombieState killedZombieState = new KilledTheZombieState();       
 
@@ -815,7 +815,7 @@ public class ZombieGameControl : MonoBehaviour, ISwitchScreen
     fsm.AddState(tallyDiedState);
     fsm.AddState(tallyLevelState);
     fsm.AddState(tallyZombiesKilledState);
-    fsm.AddState(zombieShakeState);
+    fsm.AddState(gotoNextZombieState);
     fsm.AddState(removeALifeState);
     fsm.AddState(killedZombieState);
     fsm.AddState(tallyLevelFinishedGameState);
@@ -836,7 +836,7 @@ public class ZombieGameControl : MonoBehaviour, ISwitchScreen
 
     // killedZombieState
     killedZombieState.AddTransition(DoneWithLevel, tallyLevelState);
-    killedZombieState.AddTransition(AlwaysTrans, zombieShakeState);
+    killedZombieState.AddTransition(AlwaysTrans, gotoNextZombieState);
 
     // remove life
     removeALifeState.AddTransition(StillAliveTrans, playState);
@@ -845,7 +845,7 @@ public class ZombieGameControl : MonoBehaviour, ISwitchScreen
     removeALifeState.AddTransition(TimerWaitTransition, removeALifeState);  
 
     // goto next zombie
-    zombieShakeState.AddTransition(CameraDoneMovingTrans, playState);
+    gotoNextZombieState.AddTransition(CameraDoneMovingTrans, playState);
 
     // died
     dieState.AddTransition(AlwaysTrans, tallyDiedState);
