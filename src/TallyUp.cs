@@ -84,11 +84,9 @@ public class TallyUp : MonoBehaviour {
 	public void SetDesiredScore(int newAmount, float numSeconds) {
 		desiredScore = newAmount;
 		curScoreF = curScore;
-		float newUnitsPerSecond = unitsPerSecond;
 		if (numSeconds > 0) {
-			newUnitsPerSecond = (desiredScore - curScore) / numSeconds;
+			unitsPerSecond = (desiredScore - curScore) / numSeconds;
 		}
-		unitsPerSecond = newUnitsPerSecond;
 		if(unitsPerSecond > 0 && newAmount > 0) {
 			soundMgr.PlayClip(tallyLoop, true, 0.25f);
 		}
@@ -117,8 +115,7 @@ public class TallyUp : MonoBehaviour {
 				curScore = desiredScore;
 				tallyUpDone = true;
 			} else {
-				float fVal = unitsPerSecond * Time.deltaTime;
-				curScoreF += fVal;
+				curScoreF += unitsPerSecond * Time.deltaTime;
 				curScore = Mathf.RoundToInt(curScoreF);
 				if (curScore >= desiredScore) {
 					curScore = desiredScore;

@@ -78,7 +78,7 @@ public class CustomFont : MonoBehaviour {
         }
 
         float xStart = -(totalWidth/2.0f);
-        float yStart = (numToShow.Length == 0) ? 0 : ((float)totalHeight/(float)numToShow.Length) * 0.5f;
+        float yStart = (numToShow.Length == 0) ? 0 : ((float)totalHeight/numToShow.Length) * 0.5f;
 
         foreach (SpriteGameObject sgo in sgoList) {
             sgo.transform.localPosition = new Vector3(xStart, yStart, 0);

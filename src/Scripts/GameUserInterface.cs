@@ -158,8 +158,7 @@ public class GameUserInterface : MonoBehaviour {
         levelText.Visible = visible; killText.Visible = visible; zombiesText.Visible = visible;
 
         if (visible) {
-            int totalSize = 0;
-            totalSize = levelText.height + killText.height + zombiesText.height;
+            int totalSize = levelText.height + killText.height + zombiesText.height;
             totalSize += zombieFont.GetCharHeight();
             totalSize += 24;
 
@@ -189,8 +188,7 @@ public class GameUserInterface : MonoBehaviour {
         killText.Visible = visible; zombiesText.Visible = visible;
 
         if (visible) {
-            int totalSize = 0;
-            totalSize = killText.height + zombiesText.height;
+            int totalSize = killText.height + zombiesText.height;
             totalSize += 8;
 
             float yStart = totalSize * 0.5f + 32.0f;

@@ -604,10 +604,10 @@ public class Zombie : MonoBehaviour
 			List<EPose> poseList = z.gestureToPoseListDict[z.desiredMove];
 			
 			// Choose one randomly. 			
-			int index = (int)poseList[z.rng.Range(0, poseList.Count)];
+			EPose pose = poseList[z.rng.Range(0, poseList.Count)];
 			
-			z.SetVisible(true, (EPose)index);
-			z.poses[index].animation.Play();
+			z.SetVisible(true, pose);
+			z.poses[(int)pose].animation.Play();
 
 			z.timerActive = false;
 

@@ -38,7 +38,6 @@ public class GestureFSM
 	{
 		public override void DoBeforeEntering( GestureFSM g )
 		{
-			g.gestureText.text = string.Empty;
 			g.gestureText.text = "START";
 			g.singleTouchBegan = false;
 		}

@@ -6,9 +6,6 @@ public class MHRandom
 	public MHRandom()
 	{
 		seeds = new uint[3];
-		seeds[0] = 0;
-		seeds[1] = 0;
-		seeds[2] = 0;
 		
 		// default seeds in case device id parsing fails
 		seeds[0] = 0xDEAD0892;
@@ -105,7 +102,7 @@ public class MHRandom
 		seeds[1] = xor113;
 		seeds[2] = xor128;
 		
-		return (uint)(xorish + xor113 + xor128);		
+		return xorish + xor113 + xor128;		
 	}
 
 	public int Range(int low, int high)

@@ -196,7 +196,7 @@ public class ZombieGameControl : MonoBehaviour, ISwitchScreen
       highestScore = PlayerPrefs.GetInt("highestScore", 0);
       squishKills = PlayerPrefs.GetInt("squishKills", 0);
       for (EAchievements ea = EAchievements.EA_10Slashes; ea < EAchievements.EA_Last; ea++)  {
-        achievementArr[(int)ea] = PlayerPrefs.GetInt(ea.ToString(), 0) == 0 ? false : true;
+        achievementArr[(int)ea] = PlayerPrefs.GetInt(ea.ToString(), 0) != 0;
       }
       UpdateScoreText();
     }
@@ -412,8 +412,8 @@ public class ZombieGameControl : MonoBehaviour, ISwitchScreen
       if (gc.gameType == EGameType.EGT_levelBased)  {
         gc.curKillTimeAllowed = gc.levelDesc[gc.curLevel].maxTime;
         gc.curZombieDeathAnimTime = gc.levelDesc[gc.curLevel].maxDeathAnimTime;
-        gc.killTimeDelta = (gc.levelDesc[gc.curLevel].maxTime - gc.levelDesc[gc.curLevel].minTime) / (float)gc.levelDesc[gc.curLevel].zombieCount;
-        gc.deathAnimDelta = (gc.levelDesc[gc.curLevel].maxDeathAnimTime - gc.levelDesc[gc.curLevel].minDeathAnimTime) / (float)gc.levelDesc[gc.curLevel].zombieCount;
+        gc.killTimeDelta = (gc.levelDesc[gc.curLevel].maxTime - gc.levelDesc[gc.curLevel].minTime) / gc.levelDesc[gc.curLevel].zombieCount;
+        gc.deathAnimDelta = (gc.levelDesc[gc.curLevel].maxDeathAnimTime - gc.levelDesc[gc.curLevel].minDeathAnimTime) / gc.levelDesc[gc.curLevel].zombieCount;
       }
       else  {
         gc.curKillTimeAllowed = cStartKillTimeAllowed;
@@ -870,9 +870,7 @@ public class ZombieGameControl : MonoBehaviour, ISwitchScreen
     for (int i = 0; i < numZombies; i++)   {
       GameObject zombieGO = Instantiate(zombiePrefab) as GameObject;
       if (zombieGO)  {
-        Zombie
-
-          grunt = zombieGO.GetComponent<Zombie>();
+        Zombie grunt = zombieGO.GetComponent<Zombie>();
         if (grunt)  {
           grunt.Init(zombieHeadBaseMaterial, zombieShirtBaseMaterial, zombieLegsBaseMaterial);
           grunt.soundMgr = soundMgr;
