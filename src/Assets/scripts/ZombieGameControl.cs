@@ -26,7 +26,7 @@ public class ZombieGameControl : MonoBehaviour, ISwitchScreen
   InitState initState;
   public GestureFSM gestureFSM;
   public MHRandom rng;
-  public int numLives = 3;
+  public int numLives = cNumLives;
   public const int cNumLives = 3;
   public ZombieCamera zombieCamScript;
   public Camera zombieCamera;

@@ -21,7 +21,7 @@ public class CMngHeader
 		
 		try
 		{
-			mSignature = CStreamHelper.ReadStream(stream, 8);
+			mSignature = CStreamHelper.ReadStream(stream, (uint)mExpectedSignature.Length);
 		}
 		catch (Exception)
 		{

@@ -37,13 +37,13 @@ public class CStreamHelper
 	public static uint ParseUint(byte[] buffer, int uintLengthInBytes, ref int offset)
 	{
 		uint ret = 0;
-		if (uintLengthInBytes > 4)
+		if (uintLengthInBytes > sizeof(uint))
 		{
-			throw new ArgumentException(string.Format("Function can only be used to parse up to {0} bytes from the buffer", 4));	 // sizeof(uint)
+			throw new ArgumentException(string.Format("Function can only be used to parse up to {0} bytes from the buffer", sizeof(uint)));
 		}
 		if (buffer.Length - offset < uintLengthInBytes)
 		{
-			throw new ArgumentException(string.Format("buffer is not long enough to extract {0} bytes at offset {1}", 4, offset));	 // sizeof(uint)
+			throw new ArgumentException(string.Format("buffer is not long enough to extract {0} bytes at offset {1}", sizeof(uint), offset));
 		}
 		
 		for (int i = offset + uintLengthInBytes - 1, j = 0; i >= offset; i--, j++)
