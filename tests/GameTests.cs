@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// The zombie game's jobs, played through the scene of example/ with typed commands.
+// The zombie game, played through the scene of example/ with typed commands.
 public class GameTests
 {
     [Fact]
